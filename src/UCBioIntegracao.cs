@@ -532,6 +532,27 @@ namespace Test2
         }
 
 
+        /// <summary>
+        /// The marshalled bytes of a struct in field order: 14 for BITMAPFILEHEADER, 40 for
+        /// BITMAPINFOHEADER, as the BMP format reads them.
+        /// </summary>
+        private static byte[] StructToByte(object structure)
+        {
+            int size = Marshal.SizeOf(structure);
+            byte[] bytes = new byte[size];
+            IntPtr buffer = Marshal.AllocHGlobal(size);
+            try
+            {
+                Marshal.StructureToPtr(structure, buffer, false);
+                Marshal.Copy(buffer, bytes, 0, size);
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(buffer);
+            }
+            return bytes;
+        }
+
         //Save BMP data into file
         public static byte[] SaveBMP(String filePath, byte[] iRawDataq, uint imgWidth, uint imgHeight, uint length)
         {
