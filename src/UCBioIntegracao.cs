@@ -9,7 +9,7 @@ namespace Test2
 {
     public partial class UCBioIntegracao
     {
-        private UCBioIntegracao() {
+        static UCBioIntegracao() {
             // The handler is attached to the whole AppDomain, so it runs for every failed assembly
             // load in it, not only this class's.
             System.AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(LoadFromSameFolder);
