@@ -84,6 +84,7 @@ namespace Test2
                     exportData = new UCBioAPI.Export.EXPORT_DATA();                             //instancia
 
                     export.FIRToTemplate(iFIR, out exportData, tk);                                    //converte a imagem em template
+                    api.CloseDevice(id);                                                        //fecha a leitora antes de devolver
 
                     // BitConverter gives text like "0A-FF", and removing the dashes yields "0AFF",
                     // the form StringToByteArray and compara read back.
@@ -150,14 +151,14 @@ namespace Test2
 
                     export.AuditFIRToImage(iFIR, out exportAudit);                                     //seta info
 
-                    // Encoding.Default maps each byte through the system ANSI code page, so the
-                    // resulting text depends on the machine's locale settings.
-                    imagemBs = Encoding.Default.GetString(exportAudit.AuditData[0].Image[0].Data);     //pega char
+                    // Code page 1252 maps each byte to one char and back, on any machine's locale.
+                    imagemBs = Encoding.GetEncoding(1252).GetString(exportAudit.AuditData[0].Image[0].Data);     //pega char
 
 
                     iFIR = null;
+                    api.CloseDevice(id);                                                        //fecha a leitora antes de devolver
                     //devolve: long template + string imagem biometrica
-                    return Encoding.Default.GetString(exportData.FingerInfo[0].Template[0].Data) + imagemBs;
+                    return Encoding.GetEncoding(1252).GetString(exportData.FingerInfo[0].Template[0].Data) + imagemBs;
                 }
                 api.CloseDevice(id);
                 // "00" means the capture did not return 0. Exceptions come back as their message
@@ -225,8 +226,9 @@ namespace Test2
                     // the current drive.
                     String pathsubstrg = String.Format("\\" + "c" + ".bmp");
 
+                    api.CloseDevice(id);                                                        //fecha a leitora antes de devolver
                     //devolve: long template + imagem biometrica em bmp
-                    return Encoding.Default.GetString(exportData.FingerInfo[0].Template[0].Data) + Encoding.Default.GetString(SaveBMP(pathsubstrg , exportAudit.AuditData[0].Image[0].Data, exportAudit.ImageWidth, exportAudit.ImageHeight, (exportAudit.ImageWidth * exportAudit.ImageHeight)));
+                    return Encoding.GetEncoding(1252).GetString(exportData.FingerInfo[0].Template[0].Data) + Encoding.GetEncoding(1252).GetString(SaveBMP(pathsubstrg , exportAudit.AuditData[0].Image[0].Data, exportAudit.ImageWidth, exportAudit.ImageHeight, (exportAudit.ImageWidth * exportAudit.ImageHeight)));
                 }
                 api.CloseDevice(id);
                 // "00" means the capture did not return 0. Exceptions come back as their message
@@ -288,17 +290,19 @@ namespace Test2
 
                     export.AuditFIRToImage(iFIR, out exportAudit);                                     //seta info
 
-                    String retorno = Encoding.Default.GetString(exportData.FingerInfo[0].Template[0].Data);         //pega char
+                    String retorno = Encoding.GetEncoding(1252).GetString(exportData.FingerInfo[0].Template[0].Data);         //pega char
 
                     String pathsubstrg = String.Format("\\" + "c" + ".bmp");
 
                     iFIR = null;
+                    api.CloseDevice(id);                                                        //fecha a leitora antes de devolver
 
                     // The BMP bytes are decoded into an image and re-encoded as JPEG, so this
                     // method returns JPEG data, not BMP.
                     Image img = byteArrayToImage(SaveBMP(pathsubstrg, exportAudit.AuditData[0].Image[0].Data, exportAudit.ImageWidth, exportAudit.ImageHeight, (exportAudit.ImageWidth * exportAudit.ImageHeight)));
 
                     byte[] b = imageToByteArray(img, System.Drawing.Imaging.ImageFormat.Jpeg);
+                    img.Dispose();
 
                     // "00000" pads the JPEG length to five digits, so 1234 becomes "01234".
                     // Lengths of 100000 bytes or more take more than five digits.
@@ -308,9 +312,9 @@ namespace Test2
                     
 
                     // Result layout is the template bytes as text, then the five-digit length,
-                    // then the JPEG bytes as text. All bytes are decoded with Encoding.Default,
-                    // the system ANSI code page.
-                    return sing + Encoding.Default.GetString(b);
+                    // then the JPEG bytes as text. All bytes are decoded with code page 1252, one
+                    // char per byte, so the text after the length has that many chars.
+                    return sing + Encoding.GetEncoding(1252).GetString(b);
 
                     
 
@@ -366,6 +370,7 @@ namespace Test2
                     exportData = new UCBioAPI.Export.EXPORT_DATA();                             //instancia
 
                     export.FIRToTemplate(iFIR, out exportData, tk);                                    //converte a imagem em template
+                    api.CloseDevice(id);                                                        //fecha a leitora antes de devolver
 
                     // Produces the same dashless hex format as recebe.
                     return BitConverter.ToString(exportData.FingerInfo[0].Template[0].Data).Replace("-", "");  //template string formatado e retornado
@@ -647,20 +652,18 @@ namespace Test2
 
                 count = fileHeaderLen + imageHeaderLen + rgbquadLen;
 
-                // Copies the raw image back to front, so the first raw byte lands last. With a
-                // positive biHeight a BMP stores its bottom row first, so the first raw row is
-                // shown at the top. The reversal also flips the pixel order inside each row. It
-                // reads iRawDataq[length - 1] down to [0], so the raw data needs at least length
-                // bytes.
+                // Copies the raw rows back to front, each row left to right. With a positive
+                // biHeight a BMP stores its bottom row first, so the first raw row is shown at the
+                // top. The raw data needs at least length bytes.
                 for (i = (int)(length - 1); i >= 0; i--)
                 {
-                    outdata[count++] = iRawDataq[i];
+                    outdata[count++] = iRawDataq[i / imgWidth * imgWidth + (imgWidth - 1 - i % imgWidth)];
                 }
 
                 //--------------------------------------------
 
                 System.IO.File.WriteAllBytes(filePath, outdata);
-                byteArrayToImage(outdata);
+                byteArrayToImage(outdata).Dispose();
             }
             catch
             {

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
 using System.Text;
 using Test2;
 using Xunit;
@@ -12,6 +13,7 @@ namespace Test2.Tests
     public class UCBioIntegracaoTests
     {
         const int W = 64, H = 48;
+        static readonly Encoding Ansi = Encoding.GetEncoding(1252);
 
         // Escreve um PGM (P5) 8 bits e aponta UCBIO_SCAN para ele; devolve os pixels
         static byte[] Scan(Func<int, int, int> grey)
@@ -33,9 +35,9 @@ namespace Test2.Tests
 
         static int Finger(int x, int y) { return (x * 7 + y * 13) % 256; }
 
-        static string TemplateText(string hex)
+        static byte[] Template()
         {
-            return Encoding.Default.GetString(UCBioIntegracao.StringToByteArray(hex));
+            return UCBioIntegracao.StringToByteArray(UCBioIntegracao.recebe());
         }
 
         [Fact]
@@ -59,6 +61,7 @@ namespace Test2.Tests
             string hex = UCBioIntegracao.recebe();
             Assert.Matches("^[0-9A-F]{800}$", hex);
             Assert.Equal(hex, UCBioIntegracao.recebeold());
+            Assert.Equal(hex, UCBioIntegracao.recebe());     // each capture closes the reader
         }
 
         [Fact]
@@ -76,33 +79,40 @@ namespace Test2.Tests
         public void Recebe2GivesTemplateThenImageText()
         {
             byte[] pixels = Scan(Finger);
-            string template = TemplateText(UCBioIntegracao.recebe());
-            Assert.Equal(template + Encoding.Default.GetString(pixels), UCBioIntegracao.recebe2());
+            byte[] template = Template();
+            string result = UCBioIntegracao.recebe2();
+            Assert.Equal(template.Concat(pixels), Ansi.GetBytes(result));
+            Assert.Equal(result, UCBioIntegracao.recebe2());
         }
 
         [Fact]
         public void Recebe3WritesTheBmpAndGivesTemplateThenBmpText()
         {
             Scan(Finger);
-            string template = TemplateText(UCBioIntegracao.recebe());
+            byte[] template = Template();
             string bmp = Path.Combine(Environment.CurrentDirectory, "\\c.bmp");
             File.Delete(bmp);
             string result = UCBioIntegracao.recebe3();
             byte[] written = File.ReadAllBytes(bmp);
             Assert.Equal(1078 + W * H, written.Length);
             Assert.Equal(new Size(W, H), UCBioIntegracao.byteArrayToImage(written).Size);
-            Assert.Equal(template + Encoding.Default.GetString(written), result);
+            Assert.Equal(template.Concat(written), Ansi.GetBytes(result));
+            Assert.Equal(result, UCBioIntegracao.recebe3());
         }
 
         [Fact]
         public void Recebe4GivesTemplateThenJpegLengthThenJpegText()
         {
             byte[] pixels = Scan(Finger);
-            string template = TemplateText(UCBioIntegracao.recebe());
+            byte[] template = Template();
             byte[] bmp = UCBioIntegracao.SaveBMP(Path.Combine(Path.GetTempPath(), "recebe4.bmp"), pixels, W, H, W * H);
             byte[] jpeg = UCBioIntegracao.imageToByteArray(UCBioIntegracao.byteArrayToImage(bmp), ImageFormat.Jpeg);
             Assert.Equal(new byte[] { 0xFF, 0xD8 }, new[] { jpeg[0], jpeg[1] });
-            Assert.Equal(template + jpeg.Length.ToString("00000") + Encoding.Default.GetString(jpeg), UCBioIntegracao.recebe4());
+            string result = UCBioIntegracao.recebe4();
+            Assert.Equal(template, Ansi.GetBytes(result.Substring(0, template.Length)));
+            Assert.Equal(jpeg.Length.ToString("00000"), result.Substring(template.Length, 5));
+            Assert.Equal(jpeg, Ansi.GetBytes(result.Substring(template.Length + 5)));
+            Assert.Equal(result, UCBioIntegracao.recebe4());
         }
 
         [Fact]
@@ -138,7 +148,7 @@ namespace Test2.Tests
         }
 
         [Fact]
-        public void SaveBMPWritesHeadersGreyPaletteAndPixelsBackToFront()
+        public void SaveBMPWritesHeadersGreyPaletteAndBottomRowFirst()
         {
             string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".bmp");
             byte[] bmp = UCBioIntegracao.SaveBMP(path, new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 }, 4, 2, 8);
@@ -154,9 +164,11 @@ namespace Test2.Tests
             Assert.Equal(256, BitConverter.ToInt32(bmp, 46));
             for (int n = 0; n < 256; n++)
                 Assert.Equal(new byte[] { (byte)n, (byte)n, (byte)n, 0 }, new ArraySegment<byte>(bmp, 54 + 4 * n, 4));
-            Assert.Equal(new byte[] { 8, 7, 6, 5, 4, 3, 2, 1 }, new ArraySegment<byte>(bmp, 1078, 8));
+            Assert.Equal(new byte[] { 5, 6, 7, 8, 1, 2, 3, 4 }, new ArraySegment<byte>(bmp, 1078, 8));
             Assert.Equal(bmp, File.ReadAllBytes(path));
-            Assert.Equal(new Size(4, 2), UCBioIntegracao.byteArrayToImage(bmp).Size);
+            Bitmap image = (Bitmap)UCBioIntegracao.byteArrayToImage(bmp);
+            Assert.Equal(new Size(4, 2), image.Size);
+            Assert.Equal(1, image.GetPixel(0, 0).R);            // raw[0] at the top left
 
             UCBioIntegracao.BITMAPINFOHEADER info = default(UCBioIntegracao.BITMAPINFOHEADER);
             info.Init();
