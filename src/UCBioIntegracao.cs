@@ -117,7 +117,7 @@ namespace Test2
                 UCBioAPI.Type.HFIR auditHFIR = new UCBioAPI.Type.HFIR();                    //classe que recebera o retorno do capture
 
                 string imagemBs = "00";                                                     //usado para retorno é necessario pois return nao pode ser nulo
-                string tempPHT = "00";
+                string sinal = "00";
                 UCBioAPI.Type.TEMPLATE_TYPE tk = UCBioAPI.Type.TEMPLATE_TYPE.SIZE400;      //define tamanho template
                 Int16 id = 255;                                         //id generico da leitora
                 UCBioAPI.Type.HFIR hFIR = new UCBioAPI.Type.HFIR();     // handle que recebera o retorno do capture dedo
@@ -163,7 +163,7 @@ namespace Test2
                 api.CloseDevice(id);
                 // "00" means the capture did not return 0. Exceptions come back as their message
                 // text.
-                return tempPHT;
+                return sinal;
             }
             catch (Exception p)                                                       //excepciao
             {
@@ -186,7 +186,7 @@ namespace Test2
                 UCBioAPI.Type.WINDOW_OPTION win = new UCBioAPI.Type.WINDOW_OPTION();       //opçao de como pegar imagem
                 UCBioAPI.Type.HFIR auditHFIR = new UCBioAPI.Type.HFIR();                    //classe que recebera o retorno do capture
 
-                string tempPHT = "00";
+                string sinal = "00";
                 UCBioAPI.Type.TEMPLATE_TYPE tk = UCBioAPI.Type.TEMPLATE_TYPE.SIZE400;      //define tamanho template
                 Int16 id = 255;                                         //id generico da leitora
                 UCBioAPI.Type.HFIR hFIR = new UCBioAPI.Type.HFIR();     // handle que recebera o retorno do capture dedo
@@ -233,7 +233,7 @@ namespace Test2
                 api.CloseDevice(id);
                 // "00" means the capture did not return 0. Exceptions come back as their message
                 // text.
-                return tempPHT;
+                return sinal;
             }
             catch (Exception p)                                                       //excepciao
             {
@@ -258,7 +258,7 @@ namespace Test2
                 UCBioAPI.Type.WINDOW_OPTION win = new UCBioAPI.Type.WINDOW_OPTION();       //opçao de como pegar imagem
                 UCBioAPI.Type.HFIR auditHFIR = new UCBioAPI.Type.HFIR();                    //classe que recebera o retorno do capture
 
-                string tempPHT = "00";
+                string sinal = "00";
                 UCBioAPI.Type.TEMPLATE_TYPE tk = UCBioAPI.Type.TEMPLATE_TYPE.SIZE400;      //define tamanho template
                 Int16 id = 255;                                         //id generico da leitora
                 UCBioAPI.Type.HFIR hFIR = new UCBioAPI.Type.HFIR();     // handle que recebera o retorno do capture dedo
@@ -323,7 +323,7 @@ namespace Test2
                 api.CloseDevice(id);
                 // "00" means the capture did not return 0. Exceptions come back as their message
                 // text.
-                return tempPHT;
+                return sinal;
             }
             catch (Exception p)                                                       //excepciao
             {
