@@ -306,7 +306,7 @@ namespace Test2
 
                     // "00000" pads the JPEG length to five digits, so 1234 becomes "01234".
                     // Lengths of 100000 bytes or more take more than five digits.
-                    String sing = retorno +  b.Length.ToString("00000");
+                    String templateETamanho = retorno +  b.Length.ToString("00000");
 
                     
                     
@@ -314,7 +314,7 @@ namespace Test2
                     // Result layout is the template bytes as text, then the five-digit length,
                     // then the JPEG bytes as text. All bytes are decoded with code page 1252, one
                     // char per byte, so the text after the length has that many chars.
-                    return sing + Encoding.GetEncoding(1252).GetString(b);
+                    return templateETamanho + Encoding.GetEncoding(1252).GetString(b);
 
                     
 
