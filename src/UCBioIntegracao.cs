@@ -224,11 +224,11 @@ namespace Test2
 
                     // String.Format has no placeholders here, so the path is "\c.bmp", rooted at
                     // the current drive.
-                    String pathsubstrg = String.Format("\\" + "c" + ".bmp");
+                    String caminhoBmp = String.Format("\\" + "c" + ".bmp");
 
                     api.CloseDevice(id);                                                        //fecha a leitora antes de devolver
                     //devolve: long template + imagem biometrica em bmp
-                    return Encoding.GetEncoding(1252).GetString(exportData.FingerInfo[0].Template[0].Data) + Encoding.GetEncoding(1252).GetString(SaveBMP(pathsubstrg , exportAudit.AuditData[0].Image[0].Data, exportAudit.ImageWidth, exportAudit.ImageHeight, (exportAudit.ImageWidth * exportAudit.ImageHeight)));
+                    return Encoding.GetEncoding(1252).GetString(exportData.FingerInfo[0].Template[0].Data) + Encoding.GetEncoding(1252).GetString(SaveBMP(caminhoBmp , exportAudit.AuditData[0].Image[0].Data, exportAudit.ImageWidth, exportAudit.ImageHeight, (exportAudit.ImageWidth * exportAudit.ImageHeight)));
                 }
                 api.CloseDevice(id);
                 // "00" means the capture did not return 0. Exceptions come back as their message
@@ -292,14 +292,14 @@ namespace Test2
 
                     String retorno = Encoding.GetEncoding(1252).GetString(exportData.FingerInfo[0].Template[0].Data);         //pega char
 
-                    String pathsubstrg = String.Format("\\" + "c" + ".bmp");
+                    String caminhoBmp = String.Format("\\" + "c" + ".bmp");
 
                     iFIR = null;
                     api.CloseDevice(id);                                                        //fecha a leitora antes de devolver
 
                     // The BMP bytes are decoded into an image and re-encoded as JPEG, so this
                     // method returns JPEG data, not BMP.
-                    Image img = byteArrayToImage(SaveBMP(pathsubstrg, exportAudit.AuditData[0].Image[0].Data, exportAudit.ImageWidth, exportAudit.ImageHeight, (exportAudit.ImageWidth * exportAudit.ImageHeight)));
+                    Image img = byteArrayToImage(SaveBMP(caminhoBmp, exportAudit.AuditData[0].Image[0].Data, exportAudit.ImageWidth, exportAudit.ImageHeight, (exportAudit.ImageWidth * exportAudit.ImageHeight)));
 
                     byte[] b = imageToByteArray(img, System.Drawing.Imaging.ImageFormat.Jpeg);
                     img.Dispose();
