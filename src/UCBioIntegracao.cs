@@ -559,7 +559,7 @@ namespace Test2
         }
 
         //Save BMP data into file
-        public static byte[] SaveBMP(String filePath, byte[] iRawDataq, uint imgWidth, uint imgHeight, uint length)
+        public static byte[] SaveBMP(String filePath, byte[] iRawData, uint imgWidth, uint imgHeight, uint length)
         {
             // Buffer size is the pixel bytes plus a 14-byte file header, a 40-byte info header and
             // a 1024-byte palette (256 entries of 4 bytes). For a 256 x 360 image with length
@@ -657,7 +657,7 @@ namespace Test2
                 // top. The raw data needs at least length bytes.
                 for (i = (int)(length - 1); i >= 0; i--)
                 {
-                    outdata[count++] = iRawDataq[i / imgWidth * imgWidth + (imgWidth - 1 - i % imgWidth)];
+                    outdata[count++] = iRawData[i / imgWidth * imgWidth + (imgWidth - 1 - i % imgWidth)];
                 }
 
                 //--------------------------------------------
@@ -690,7 +690,7 @@ namespace Test2
             return img;
         }
 
-        private static byte[] ImageToByteArrary(Image img)
+        private static byte[] ImageToByteArray(Image img)
         {
             ImageConverter converter = new ImageConverter();
             return (byte[])converter.ConvertTo(img, typeof(byte[]));
