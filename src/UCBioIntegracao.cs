@@ -567,7 +567,7 @@ namespace Test2
             byte[] outdata = new byte[length + Marshal.SizeOf(typeof(BITMAPFILEHEADER)) + Marshal.SizeOf(typeof(BITMAPINFOHEADER)) + Marshal.SizeOf(typeof(RGBQUAD)) * 256];
             try
             {
-                byte[] rawBytes = new byte[100000];
+                byte[] rawBytes;
                 //--------------------------------------------
 
                 BITMAPFILEHEADER fileHeader;
